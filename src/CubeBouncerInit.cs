@@ -38,8 +38,7 @@ public class CubeBouncerInit : MonoBehaviour
 
 	private void SpawnCube()
 	{
-		// With <= the spawner makes maxCount + 1 cubes.
-		if (this.counter <= this.maxCount)
+		if (this.counter < this.maxCount)
 		{
 			Transform transform = ((GameObject)UnityEngine.Object.Instantiate(this.cube, this.cubeParent.position + Vector3.up * this.spawnHeight + Vector3.right * UnityEngine.Random.Range(-2f, 2f), Quaternion.identity)).transform;
 			Vector3 localScale = transform.localScale;

@@ -130,10 +130,10 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 			Debug.DrawLine(new Vector3(4000f, 0f, (float)i), new Vector3(4000f, (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)]) * (float)i * 100f, (float)i), Color.green);
 		}
 		num /= (float)(this.samples[1].Length / 2);
+		this.avgDev = 0f;
 		for (int i = 0; i < this.samples[1].Length / 2; i++)
 		{
-			// Adds the mean absolute deviation from the average difference. avgDev is not reset,
-			// so the previous frame's value carries in before the division.
+			// Adds the mean absolute deviation from the average difference.
 			this.avgDev += ((this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] <= num) ? (num - (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)])) : (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] - num));
 		}
 		this.avgDev /= (float)(this.samples[1].Length / 2);
@@ -163,6 +163,7 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 				// branches line up with playback.
 				this.engine.branchTimes.Add(Time.timeSinceLevelLoad + this.engine.audioDelay + this.engine.analyzerOffset);
 				this.engine.branchTimesForPostProc.Add(Time.timeSinceLevelLoad + this.engine.audioDelay + this.engine.analyzerOffset);
+				this.engine.PostProcessBeats();
 				this.previousFrameBeatTimer = 0f;
 			}
 		}

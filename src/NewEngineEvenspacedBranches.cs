@@ -285,8 +285,8 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                 {
                     if (!oldPlatform)
                     {
-                        // Needs numOfBranchesPassed to be at least 3 for these indexes.
-                        Invoke("BallAnimateFlare", (branchTimes[numOfBranchesPassed - 2] - branchTimes[numOfBranchesPassed - 3]) * 0.82f);
+                        // The flare comes at 0.82 of the current jump.
+                        Invoke("BallAnimateFlare", (branchTimes[0] - lastTimeTheSpeedChanged) * 0.82f);
                         flareAnimated = true;
                     }
                 }
@@ -701,8 +701,8 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
             float delta = (branchTimesForPostProc[i + 1] - branchTimesForPostProc[i]);
             if (Mathf.Abs(delta) < crochet + beatErrorAllowance)
             {
-                // Running mean update, divided by the list index i rather than a sample count.
-                crochet = crochet + (delta - crochet) / i;
+                // Running mean over the intervals taken so far.
+                crochet = crochet + (delta - crochet) / (i - counter + 1);
 
             }
             else

@@ -168,7 +168,7 @@ public class PlayModeTimesProvider : MonoBehaviour
         engine.StartNewLevelInPlayMode(1, timeOfStart);
         if (engine2 != null)
         {
-            engine.StartNewLevelInPlayMode(1, timeOfStart + beatTime / 2);
+            engine2.StartNewLevelInPlayMode(1, timeOfStart + beatTime / 2);
 
         }
     }
