@@ -160,4 +160,309 @@ public class JobTests
             Assert.Equal(x < 540 ? -90 : 90, Play.Turn(() => Engine.Touch(new Vector2(x, 800))), 0);
         }
     }
+
+    [Fact]
+    public void LandingMarkerShowsOnThePlatformBelowWithinJumpHeightElseIsParked()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        bool shown = false, parked = false;
+        Play.Run(6, true, () =>
+        {
+            Transform spot = s.ball.ballJumpDownSpot;
+            if (spot.position.y == -12)
+            {
+                parked = true;
+                return false;
+            }
+            shown = true;
+            Assert.Equal(s.engine.branches[0].FindChild("Mesh").position.y, spot.position.y, 3);
+            Assert.InRange(s.ball.transform.position.y - spot.position.y, 0, s.ball.jumpHeight);
+            Assert.InRange(spot.renderer.material.GetColor("_TintColor").a, 0, 0.3f);
+            return false;
+        });
+        Assert.True(shown && parked);
+    }
+
+    [Fact]
+    public void MissedPlatformLosesTheGame()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Dictionary<int, int> pointed = new Dictionary<int, int>();
+        Assert.True(Play.Run(30, false, () =>
+        {
+            if (s.engine.gameState != GameState.Lost)
+                pointed[s.engine.branches[0].GetComponent<BranchScript>().branchId] = Play.Next(s.engine);
+            return Play.Over;
+        }));
+        int firstAway = pointed.Keys.OrderBy(id => id).First(id => pointed[id] != 0);
+        Assert.Equal(firstAway + 1, s.engine.score);
+        Assert.True(s.controls.gameOverCanvas.activeSelf);
+
+        s.controls.moodColor = s.controls.moodColors[5];
+        float pitch = s.engine.audio.pitch;
+        Play.Run(3);
+        Assert.Equal(s.controls.moodColors[0].b, s.controls.moodColor.b, 2);
+        Assert.InRange(s.engine.audio.pitch, 0, pitch / 2);
+        Assert.InRange(s.engine.audio.volume, 0, 0.9f);
+        Assert.Equal(200, s.controls.headerSpriteRect.anchoredPosition.y, 0);
+        Assert.Equal(110, s.controls.gameOverSpriteRect.anchoredPosition.y, 0);
+        Assert.Equal(s.engine.score.ToString(), s.controls.highScoreNum.text);
+        Assert.Single(Regex.Matches(Play.Log, "CanShowAd"));
+        Assert.Single(Regex.Matches(Play.Log, "AdFullScreenLoad"));
+    }
+
+    [Fact]
+    public void BetterScoreIsStoredAndReportedForASignedInPlayer()
+    {
+        GameScene s = Play.Load("FirstLaunch=1", "HighScore=1");
+        Assert.True(Play.Run(30, false, () => Play.Over));
+        Play.Run(0.1f);
+        Assert.Equal(s.engine.score, PlayerPrefs.GetInt("HighScore"));
+        Assert.Equal(s.engine.score, PlayerPrefs.GetInt("LocalHighScore"));
+
+        Play.Load("FirstLaunch=1", "HighScore=100");
+        Assert.True(Play.Run(30, false, () => Play.Over));
+        Play.Run(0.1f);
+        Assert.Equal(100, PlayerPrefs.GetInt("HighScore"));
+        Assert.Equal("100", Play.Scene.controls.highScoreNum.text);
+
+        foreach (int stored in new[] { 50, 2 })
+        {
+            s = Play.Load("FirstLaunch=1", "HighScore=1", "ann_HighScore=" + stored);
+            Social.SignIn("ann");
+            Assert.True(Play.Run(30, false, () => Play.Over));
+            Play.Run(0.1f);
+            int best = System.Math.Max(stored, s.engine.score);
+            Assert.Equal(best, Social.leaderboards["YOUR_LEADERBOARD_ID"]);
+            Assert.Equal(best, PlayerPrefs.GetInt("HighScore"));
+            Assert.Equal(best, PlayerPrefs.GetInt("ann_HighScore"));
+            Assert.Equal(0, PlayerPrefs.GetInt("LocalHighScore"));
+        }
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndResumeReturnsTheStateBefore()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Play.Run(1.5f, true);
+        Engine.PressKey(KeyCode.Escape);
+        Play.Run(Play.Frame);
+        float time = Time.timeSinceLevelLoad, music = s.engine.audio.time;
+        Play.Run(2);
+        Assert.Equal(0, Time.timeScale);
+        Assert.Equal(time, Time.timeSinceLevelLoad);
+        Assert.False(s.engine.audio.isPlaying);
+        Assert.Equal(music, s.engine.audio.time);
+        Assert.Equal(0.8f, s.controls.fadeOut.color.a, 3);
+        Assert.True(s.controls.pauseCanvas.activeSelf);
+        Assert.Equal(GameState.Paused, s.engine.gameState);
+
+        s.controls.ClickResume();
+        Play.Run(0.5f, true);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal(GameState.Playing, s.engine.gameState);
+        Assert.Equal(1, PlayerPrefs.GetInt("GameState"));
+        Assert.True(s.engine.audio.isPlaying);
+        Assert.False(s.controls.pauseCanvas.activeSelf);
+
+        s.engineObject.SendMessage("AppEnterBackGround", "");
+        Play.Run(0.1f);
+        Assert.Equal(GameState.Paused, s.engine.gameState);
+        Engine.PressKey(KeyCode.Escape);
+        Play.Run(1);
+        Assert.Equal(0, Application.loadedLevel);
+
+        Play.Load("FirstLaunch=1");
+        Assert.True(Play.Run(30, false, () => Play.Over));
+        Engine.PressKey(KeyCode.Escape);
+        Play.Run(1);
+        Assert.Equal(0, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void TutorialFreezesUntilTheTapOnTheSideTheNextPlatformPointsTo()
+    {
+        GameScene s = Play.Load("FirstLaunch=0");
+        foreach (float at in new[] { 2f, 3.4f })
+        {
+            Assert.True(Play.Run(5, false, () => s.controls.gameState == 5));
+            Assert.InRange(Time.timeSinceLevelLoad, at, at + Play.Frame);
+            float ball = s.ball.transform.position.y;
+            Play.Run(1);
+            Assert.Equal(0, Time.timeScale);
+            Assert.Equal(ball, s.ball.transform.position.y);
+            bool right = s.controls.tutorialRightTap.gameObject.activeSelf;
+            Assert.NotEqual(right, s.controls.tutorialLeftTap.gameObject.activeSelf);
+            Assert.Equal(right ? 3 : 1, Play.Next(s.engine));
+            if (right)
+                s.controls.ClickRightTutorialTap();
+            else
+                s.controls.ClickLeftTutorialTap();
+            Play.Run(0.4f);
+            Assert.Equal(0, Play.Next(s.engine));
+            Assert.Equal(GameState.Playing, s.engine.gameState);
+        }
+        Play.Run(1);
+        Assert.False(Play.Over);
+        Assert.Equal(0, PlayerPrefs.GetInt("FirstLaunch"));
+        s.controls.ClickMenu();
+        Play.Run(1);
+        Assert.Equal(1, PlayerPrefs.GetInt("FirstLaunch"));
+    }
+
+    [Fact]
+    public void LevelUpBlendsColoursChangesBackgroundsAndPlaysTheFlare()
+    {
+        float[] clicks = Enumerable.Range(1, 44).Select(k => k * 0.5f + 0.01f).ToArray();
+        GameScene s = Play.Load("GameMode=2", "FirstLaunch=1", "PathAudio=" + Play.Clicks(23, clicks));
+        Transform flare = s.ball.transform.FindChild("BallFlare"), platform = null;
+        bool flared = false;
+        Assert.True(Play.Run(40, true, () =>
+        {
+            if (s.engine.numOfBranchesPassed == 32 && platform == null)
+                platform = s.engine.branches[0];
+            flared |= s.engine.numOfBranchesPassed >= 32 && flare.animation.isPlaying;
+            return s.engine.numOfBranchesPassed >= 33;
+        }));
+        Assert.True(platform.FindChild("Particles").gameObject.activeSelf);
+        Assert.True(Play.Run(3, true, () => s.engine.currentLevel == 2));
+        Play.Run(0.5f, true);
+        Assert.True(flared);
+        Assert.Equal(s.controls.moodColors[1].r, s.controls.moodColor.r, 1);
+        Assert.Equal(s.controls.moodColor.r, s.controls.branchMaterial.color.r, 3);
+        Assert.True(s.engine.backgrounds[1].gameObject.activeSelf);
+        Assert.False(s.engine.backgrounds[0].gameObject.activeSelf);
+        Assert.DoesNotContain("CheckLevelUp", Play.Log);
+        Assert.False(Play.Over);
+    }
+
+    [Fact]
+    public void PathTurnsNeverToTheOppositeSideAndLateTheThirdPlatformTurns()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Dictionary<int, int> spawned = new Dictionary<int, int>();
+        List<int> turnedAt = new List<int>();
+        Assert.True(Play.Run(80, true, () =>
+        {
+            foreach (Transform b in s.engine.branches)
+            {
+                BranchScript branch = b.GetComponent<BranchScript>();
+                int index;
+                if (!spawned.TryGetValue(branch.branchId, out index))
+                    spawned[branch.branchId] = branch.rotIndex;
+                else if (index != branch.rotIndex)
+                {
+                    turnedAt.Add(s.engine.numOfBranchesPassed);
+                    Assert.Same(s.engine.branches[1], b);
+                    spawned[branch.branchId] = branch.rotIndex;
+                }
+            }
+            return s.engine.numOfBranchesPassed >= 100 || Play.Over;
+        }));
+        Assert.False(Play.Over);
+        int[] ids = spawned.Keys.OrderBy(id => id).ToArray();
+        Assert.Contains(ids.Skip(1), id => spawned[id] != spawned[id - 1]);
+        Assert.NotEmpty(turnedAt);
+        Assert.All(turnedAt, passed => Assert.True(passed > 64));
+    }
+
+    [Fact]
+    public void MenuStoresTheScoreAndAgainRestarts()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Play.Run(2, true);
+        int score = s.engine.score;
+        s.controls.ClickMenu();
+        Play.Run(0.3f);
+        Assert.Equal(1, Application.loadedLevel);
+        Assert.InRange(s.controls.fadeOut.color.a, 0.5f, 1);
+        Play.Run(0.3f);
+        Assert.Equal(0, Application.loadedLevel);
+        Assert.Equal(score, PlayerPrefs.GetInt("Score"));
+        Assert.True(score > 0);
+
+        s = Play.Load("FirstLaunch=1");
+        Assert.True(Play.Run(30, false, () => Play.Over));
+        s.controls.ClickAgain();
+        Play.Run(0.6f);
+        Assert.Same(s, Play.Scene);
+        Play.Run(0.2f);
+        Assert.NotSame(s, Play.Scene);
+        Assert.Equal(1, Application.loadedLevel);
+        Play.Run(1);
+        Assert.Equal(GameState.Playing, Play.Scene.engine.gameState);
+        Assert.Equal("1", Play.Scene.controls.scoreText.text);
+    }
+
+    [Fact]
+    public void RemoveAdsAsksTheStoreWhichAnswersUnpaidAndStoredRemovalHidesTheButtons()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Play.Run(0.1f);
+        s.controls.ClickRemoveAds();
+        Play.Run(0.1f);
+        Assert.Contains("answers unpaid", Play.Log);
+        Assert.Equal(0, PlayerPrefs.GetInt("AdsRemoved"));
+        Assert.All(s.controls.buttonsToHideWhenAdsRemoved, b => Assert.True(b.gameObject.activeSelf));
+
+        s = Play.Load("FirstLaunch=1", "AdsRemoved=1");
+        Play.Run(0.1f);
+        Assert.All(s.controls.buttonsToHideWhenAdsRemoved, b => Assert.False(b.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void CameraEasesToZeroAndRisesAfterALoss()
+    {
+        Play.Load("FirstLaunch=1");
+        Play.Run(0.1f);
+        Assert.InRange(Camera.main.transform.position.y, 2.5f, 3);
+        Play.Run(6, true);
+        Assert.InRange(Camera.main.transform.position.y, 0, 0.2f);
+        Assert.True(Play.Run(30, false, () => Play.Over));
+        Play.Run(3);
+        Assert.InRange(Camera.main.transform.position.y, 10, 20);
+    }
+
+    [Fact]
+    public void SpawnerDropsCubesUpToMaxCount()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        s.cubeBouncer.maxCount = 3;
+        Play.Run(20);
+        Transform cubes = s.cubeBouncer.cubeParent;
+        Assert.Equal(3, cubes.childCount);
+        for (int i = 0; i < 3; i++)
+        {
+            Transform cube = cubes.GetChild(i);
+            Assert.InRange(cube.localScale.x, 1, 2);
+            Assert.Equal(cube.localScale.x, cube.localScale.y);
+            Assert.InRange(cube.position.x - cubes.position.x, -2, 2);
+            Assert.Equal(cubes.position.y + 10, cube.position.y);
+        }
+    }
+
+    [Fact]
+    public void PlaylistPlaysBackToBackFreesTheFirstAndAlternatesTheLastTwo()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        foreach (string track in new[] { "Track0", "Track1", "Track2", "Track1", "Track2" })
+        {
+            Assert.Equal(track, s.playlist.audio.clip.name);
+            Assert.True(s.playlist.audio.isPlaying);
+            Play.Run(10);
+        }
+        Assert.Null(s.playlist.clips[0]);
+    }
+
+    [Fact]
+    public void CopiedTextMirrorsTheScore()
+    {
+        GameScene s = Play.Load("FirstLaunch=1");
+        Play.Run(3, true, () =>
+        {
+            Assert.Equal(s.controls.scoreText.text, s.copiedText.text);
+            return false;
+        });
+        Assert.NotEqual("0", s.copiedText.text);
+    }
 }
