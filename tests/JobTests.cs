@@ -362,6 +362,7 @@ public class JobTests
         Assert.False(Play.Over);
         int[] ids = spawned.Keys.OrderBy(id => id).ToArray();
         Assert.Contains(ids.Skip(1), id => spawned[id] != spawned[id - 1]);
+        Assert.All(ids.Skip(1), id => Assert.NotEqual(2, System.Math.Abs(spawned[id] - spawned[id - 1])));
         Assert.NotEmpty(turnedAt);
         Assert.All(turnedAt, passed => Assert.True(passed > 64));
     }
