@@ -23,6 +23,20 @@ public class GameScene
     public Text copiedText;
     public Button restoreButton;
 
+    // Arguments "Key=Value" set PlayerPrefs, as the menu would leave them: numbers as ints.
+    public static void SetPrefs(IEnumerable<string> prefs)
+    {
+        foreach (string pref in prefs)
+        {
+            string[] pair = pref.Split('=', 2);
+            int number;
+            if (pair.Length == 2 && int.TryParse(pair[1], out number))
+                PlayerPrefs.SetInt(pair[0], number);
+            else if (pair.Length == 2)
+                PlayerPrefs.SetString(pair[0], pair[1]);
+        }
+    }
+
     // Scene 1 is the game; scene 0, the menu, is not part of this code and stays empty.
     public static void Register()
     {

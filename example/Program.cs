@@ -16,17 +16,9 @@ static class Program
 
     static void Main(string[] args)
     {
-        foreach (string arg in args)
-        {
-            string[] pair = arg.Split('=', 2);
-            int number;
-            if (arg == "--phone")
-                Application.platform = RuntimePlatform.Android;
-            else if (pair.Length == 2 && int.TryParse(pair[1], out number))
-                PlayerPrefs.SetInt(pair[0], number);
-            else if (pair.Length == 2)
-                PlayerPrefs.SetString(pair[0], pair[1]);
-        }
+        if (Array.IndexOf(args, "--phone") >= 0)
+            Application.platform = RuntimePlatform.Android;
+        GameScene.SetPrefs(args);
         new Thread(() =>
         {
             string line;

@@ -26,15 +26,7 @@ static class Play
         Time.timeScale = 1;
         Social.SignIn(null);
         Application.platform = RuntimePlatform.LinuxPlayer;
-        foreach (string pref in prefs)
-        {
-            string[] pair = pref.Split('=', 2);
-            int number;
-            if (int.TryParse(pair[1], out number))
-                PlayerPrefs.SetInt(pair[0], number);
-            else
-                PlayerPrefs.SetString(pair[0], pair[1]);
-        }
+        GameScene.SetPrefs(prefs);
         GameScene.Register();
         Engine.LoadLevel(1);
         return GameScene.Current;
