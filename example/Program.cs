@@ -116,16 +116,17 @@ static class Program
         ControllsAndGUI c = scene.controls;
         Transform camera = Camera.main.transform;
         string prompt = c.tutorialLeftTap.gameObject.activeSelf ? "tap left" : c.tutorialRightTap.gameObject.activeSelf ? "tap right" : "none";
-        string key = string.Format("{0} {1} {2} {3} {4} {5} {6}", (GameState)c.gameState, e.numOfBranchesPassed, Shows(c.pauseCanvas), Shows(c.gameOverCanvas), prompt,
-            scene.bundleControl != null && scene.bundleControl.secondBundle.activeSelf, c.buttonsToHideWhenAdsRemoved[0].gameObject.activeSelf);
+        string bundle2 = scene.bundleControl != null ? Shows(scene.bundleControl.secondBundle) : "off";
+        string panels = string.Format("bundle2={0} pause={1} gameover={2} tutorial={3}", bundle2, Shows(c.pauseCanvas), Shows(c.gameOverCanvas), prompt);
+        string removeAds = Shows(c.buttonsToHideWhenAdsRemoved[0].gameObject);
+        string key = string.Join(" ", (GameState)c.gameState, e.numOfBranchesPassed, panels, removeAds);
         if (key == shown && !always)
             return shown;
         Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-            "t={0:F2} state={1} score={2} high={3} level={4} next={5} column={6:F0} camera={7:F0} cameraY={8:F1} ballY={9:F2} bundle2={10} pause={11} gameover={12} tutorial={13} copied={14} cubes={15} music={16} playlist={17} removeAdsButtons={18}",
+            "t={0:F2} state={1} score={2} high={3} level={4} next={5} column={6:F0} camera={7:F0} cameraY={8:F1} ballY={9:F2} {10} copied={11} cubes={12} music={13} playlist={14} removeAdsButtons={15}",
             Time.timeSinceLevelLoad, (GameState)c.gameState, c.scoreText.text, c.highScoreNum.text, e.currentLevel, NextPlatform(e, camera), e.branchParent.eulerAngles.y,
-            camera.eulerAngles.z, camera.position.y, scene.ball.transform.position.y, scene.bundleControl != null && scene.bundleControl.secondBundle.activeSelf ? "shown" : "off",
-            Shows(c.pauseCanvas), Shows(c.gameOverCanvas), prompt, scene.copiedText.text, scene.cubeBouncer.cubeParent.childCount, Playing(e.audio), Playing(scene.playlist.audio),
-            Shows(c.buttonsToHideWhenAdsRemoved[0].gameObject)));
+            camera.eulerAngles.z, camera.position.y, scene.ball.transform.position.y, panels,
+            scene.copiedText.text, scene.cubeBouncer.cubeParent.childCount, Playing(e.audio), Playing(scene.playlist.audio), removeAds));
         return key;
     }
 
