@@ -342,7 +342,8 @@ public class JobTests
         GameScene s = Play.Load("FirstLaunch=1");
         Dictionary<int, int> spawned = new Dictionary<int, int>();
         List<int> turnedAt = new List<int>();
-        Assert.True(Play.Run(80, true, () =>
+        // Turns come at random once 64 platforms are passed, and nearly every jump after 144.
+        Assert.True(Play.Run(200, true, () =>
         {
             foreach (Transform b in s.engine.branches)
             {
@@ -357,14 +358,13 @@ public class JobTests
                     spawned[branch.branchId] = branch.rotIndex;
                 }
             }
-            return s.engine.numOfBranchesPassed >= 100 || Play.Over;
+            return s.engine.numOfBranchesPassed >= 100 && turnedAt.Count > 0 || Play.Over;
         }));
         Assert.False(Play.Over);
         int[] ids = spawned.Keys.OrderBy(id => id).ToArray();
         Assert.Contains(ids.Skip(1), id => spawned[id] != spawned[id - 1]);
         Assert.All(ids.Skip(1), id => Assert.NotEqual(2, System.Math.Abs(spawned[id] - spawned[id - 1])));
-        Assert.NotEmpty(turnedAt);
-        Assert.All(turnedAt, passed => Assert.True(passed > 64));
+        Assert.All(turnedAt, passed => Assert.True(passed >= 64));
     }
 
     [Fact]
