@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's audio and its WWW loader. There is no sound device: a playing
 // AudioSource moves its time on with the game's scaled time (pitch counts) and stops at the
 // clip's end; GetSpectrumData is the magnitude spectrum of the clip's samples that end at the
-// play position. WWW reads a local file at once; GetAudioClip decodes 16-bit PCM WAV.
+// play position, read at the mixer's output rate. WWW reads a local file at once; GetAudioClip
+// decodes 16-bit PCM WAV.
 using System;
 using System.IO;
 using System.Text;
@@ -134,17 +135,22 @@ namespace UnityEngine
             }
         }
 
-        // samples.Length bins of an FFT over twice as many samples, scaled by 2/N so that a steady
-        // tone reads the same in a spectrum of any size.
+        // The mixer's output rate: a source is heard, and its spectrum taken, at this rate
+        // whatever the clip's own.
+        const int OutputRate = 44100;
+
+        // samples.Length bins of an FFT over twice as many output samples that end at the play
+        // position, each the clip's sample at its instant, scaled by 2/N so that a steady tone
+        // reads the same in a spectrum of any size.
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
         {
             Array.Clear(samples, 0, samples.Length);
             if (!isPlaying)
                 return;
-            int n = samples.Length * 2, end = (int)(time * current.frequency);
+            int n = samples.Length * 2;
             double[] re = new double[n], im = new double[n];
             for (int i = 0; i < n; i++)
-                re[i] = current.Sample(channel, end - n + i);
+                re[i] = current.Sample(channel, (int)Math.Floor((time - (double)(n - i) / OutputRate) * current.frequency));
             Fft(re, im);
             for (int k = 0; k < samples.Length; k++)
                 samples[k] = (float)(2 * Math.Sqrt(re[k] * re[k] + im[k] * im[k]) / n);
