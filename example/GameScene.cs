@@ -98,15 +98,19 @@ public class GameScene
             bundleControl = Make("BundleControl", null, Vector3.zero).AddComponent<BundleControl>();
             bundleControl.firstBundle = engine.branchParent.gameObject;
             bundleControl.secondBundle = secondBundle;
+            // Nothing restarts the second column once it was hidden, so its second window starts
+            // where the first ends: it shows until 36 s, through the first level change.
             bundleControl.timeToStartSecondBundle = 12;
             bundleControl.timeToEndSecondBundle = 24;
-            bundleControl.timeToStartSecondBundle2 = 100;
-            bundleControl.timeToEndSecondBundle2 = 112;
+            bundleControl.timeToStartSecondBundle2 = 24;
+            bundleControl.timeToEndSecondBundle2 = 36;
             bundleControl.timeToRotateCamera = 40;
 
             GameObject times = Make("PlayModeTimes", null, Vector3.zero);
             playModeTimes = times.AddComponent<PlayModeTimesProvider>();
-            playModeTimes.levelAudios = Enumerable.Range(0, 6).Select(i => Blank("Level" + i, 30)).ToList();
+            // A whole number of beats at each level's tempo (32 at 65 BPM, 64 at 130), so that
+            // each level's audio starts on the beat grid.
+            playModeTimes.levelAudios = Enumerable.Range(0, 6).Select(i => Blank("Level" + i, 32 * 60f / 65)).ToList();
             times.AddComponent<AudioSource>().clip = playModeTimes.levelAudios[0];
             playModeTimes.levelUp = Make("LevelUp", null, Vector3.zero).AddComponent<AudioSource>();
             playModeTimes.levelUp.clip = Blank("LevelUp", 2);

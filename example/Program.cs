@@ -32,12 +32,14 @@ static class Program
         Stopwatch clock = Stopwatch.StartNew();
         double last = 0, overSince = -1;
         string shown = null;
+        bool ran = false;
         while (true)
         {
             string line;
             if (lines.TryDequeue(out line) && !Apply(line))
                 break;
             double now = clock.Elapsed.TotalSeconds;
+            GameScene running = GameScene.Current;
             Engine.Frame((float)Math.Min(now - last, 0.1));
             last = now;
             if (Application.loadedLevel == 0)
@@ -45,7 +47,10 @@ static class Program
                 Console.WriteLine("scene 0 (the menu) loaded");
                 break;
             }
-            shown = Show(shown, false);
+            // A scene that loaded at the end of this frame shows from its first frame on.
+            ran = GameScene.Current == running;
+            if (ran)
+                shown = Show(shown, false);
             bool over = GameScene.Current.controls.gameState == 2;
             overSince = over ? (overSince < 0 ? now : overSince) : -1;
             // With no more input, the run ends a few seconds after the game is over.
@@ -53,7 +58,7 @@ static class Program
                 break;
             Thread.Sleep(15);
         }
-        if (GameScene.Current != null)
+        if (GameScene.Current != null && ran)
             Show(shown, true);
         Console.WriteLine("PlayerPrefs:");
         Console.WriteLine(PlayerPrefs.Dump());

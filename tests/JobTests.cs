@@ -66,11 +66,11 @@ public class JobTests
         Assert.InRange(Camera.main.transform.position.x, 1.3f, 1.5f);
         Assert.Equal(0, Camera.main.transform.eulerAngles.z);
 
-        Play.Run(11, true);
+        Play.Run(23, true);
         Assert.False(s.bundleControl.secondBundle.activeSelf);
         Assert.InRange(Camera.main.transform.position.x, 0, 0.5f);
 
-        Play.Run(16, true);
+        Play.Run(6, true);
         Assert.InRange(Camera.main.transform.eulerAngles.z, 179, 180);
         Assert.False(Play.Over);
         Assert.Equal(90, Play.Turn(() => Engine.PressKey(KeyCode.A)), 0);
