@@ -60,6 +60,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
         if (transform.position.y > engine.branches[0].position.y)
         {
             branchJumped = engine.branches[0].FindChild("Mesh");
+            branchJumpedGlow = engine.branches[0].FindChild("Glow").GetComponent<SpriteRenderer>();
         }
 
         if (branchJumped)

@@ -17,10 +17,14 @@ public class ClipController : MonoBehaviour {
 		if(audio.time + Time.fixedDeltaTime >= audio.clip.length)
 		{				
 			// After the last clip the index steps back one, so the final two clips alternate from
-			// then on.
+			// then on; it never steps back to the cleared first slot, so a last clip that follows
+			// it (or a single clip) repeats.
 			if(ind == (clips.Length - 1))
 			{
-				ind--;
+				if(ind > 1)
+				{
+					ind--;
+				}
 			}
 			else
 			{

@@ -489,12 +489,12 @@ public class ControllsAndGUI : MonoBehaviour
 			if (this.gameState != 4)
 			{
 				this.headerSpriteRect.anchoredPosition = this.hiddenGameHeaderPos;
+				this.TogglePause();
 				// Starts the pause fade already at its 0.8 cap, so the overlay shows at once.
 				this.fadeOutTimer = this.fadeOutTime * 0.8f;
 				Color color = this.fadeOut.color;
 				color.a = 0.8f;
 				this.fadeOut.color = color;
-				this.TogglePause();
 			}
 		}
 	}

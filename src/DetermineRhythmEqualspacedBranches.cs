@@ -97,9 +97,12 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		// The loaded clip is used both for analysis and for the engine's playback.
 		this.clipForPlaying = (this.clipForAnalysis = www.GetAudioClip(false, true));
 		this.source.clip = this.clipForAnalysis;
-		this.engine.audio.clip = this.clipForPlaying;
+		if (this.engine != null)
+		{
+			this.engine.audio.clip = this.clipForPlaying;
+		}
 		this.source.Play();
-		this.isSet = true;
+		this.isSet = www.error == null;
 		this.endImportTime = Time.realtimeSinceStartup;
 		print("audio imoprted: " + www.error);
 		print("time spent on importing: " + (this.endImportTime - this.startImportTime));
@@ -150,12 +153,12 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		if (this.avgDev > this.devCoef * Mathf.Max(0.01f, this.avgavgDev))
 		{
 			this.devCoefDeclineCoef = this.devCoefDeclineCoefInitial;
-			this.devCoef = 2f;
 			this.beats.Add(new beat
 			{
 				time = Time.timeSinceLevelLoad,
 				strength = this.avgDev - this.devCoef * this.avgavgDev
 			});
+			this.devCoef = 2f;
 			if (this.engine != null)
 			{
 				this.theEXORCISEDIndexOfTheLastRegisteredBeat = this.beats.Count - 1;

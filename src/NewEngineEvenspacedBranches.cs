@@ -557,9 +557,9 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                     if (changeRotRand > 1)
                     {
                         oldRandom = random;
+                        UnityEngine.Random.seed = DateTime.Now.Millisecond;
                         do
                         {
-                            UnityEngine.Random.seed = DateTime.Now.Millisecond;
                             random = UnityEngine.Random.Range(1, 5);
                         } while (random - oldRandom == 2 || oldRandom - random == 2 || oldRandom == random);
                         changeRotRand = chanceOfBranchRotation;
@@ -599,12 +599,12 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
     }
     #endregion
     /// <summary>
-    /// In game mode 1, skips platforms and their beat times that fall after timeOfStart from now,
-    /// to make room for the next level's start.
+    /// In game mode 1, while beat times are queued, skips platforms and their beat times that fall
+    /// after timeOfStart from now, to make room for the next level's start.
     /// </summary>
     public void StartNewLevelInPlayMode(int numOfBranchesSkipped, float timeOfStart)
     {
-        if (PlayerPrefs.GetInt("GameMode") == 1)
+        if (PlayerPrefs.GetInt("GameMode") == 1 && branchTimes.Count > 0)
         {
             int loopCounter = 0;
             int counter = 0;

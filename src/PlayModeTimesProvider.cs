@@ -37,6 +37,8 @@ public class PlayModeTimesProvider : MonoBehaviour
     public List<AudioClip> levelAudios;
 
     public AudioSource levelUp;
+    // Set once the level-up sound has played for the current track.
+    bool levelUpPlayed;
     
 
     // Use this for initialization
@@ -119,9 +121,9 @@ public class PlayModeTimesProvider : MonoBehaviour
 
         if (!IsInvoking("ChangeAudio") && engine.audio.time + engine.audioDelay + timeAdvance - 2 * (60 / levelBPM[indBPM]) > 30)
         {
-            Invoke("ChangeAudio", audio.clip.length - engine.audio.time);
+            Invoke("ChangeAudio", engine.audio.clip.length - engine.audio.time);
             StartNewLevelTransition(engine.audioDelay + timeAdvance - 5.25f * (60 / levelBPM[indBPM]));
-            Debug.Log("invoking in: " + (audio.clip.length - engine.audio.time));
+            Debug.Log("invoking in: " + (engine.audio.clip.length - engine.audio.time));
             Debug.Log("Next Level");
         }
 
@@ -130,9 +132,10 @@ public class PlayModeTimesProvider : MonoBehaviour
             ChangeBPM();
         }
 
-        if(engine.audio.time + 2 > engine.audio.clip.length)
+        if(!levelUpPlayed && engine.audio.time + 2 > engine.audio.clip.length)
         {
             levelUp.PlayOneShot(levelUp.clip);
+            levelUpPlayed = true;
         }
     }
 
@@ -156,6 +159,7 @@ public class PlayModeTimesProvider : MonoBehaviour
         engine.audio.clip = levelAudios[indAudio];
         engine.audio.Play();
         indAudio++;
+        levelUpPlayed = false;
     }
 
     /// <summary>

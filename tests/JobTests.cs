@@ -41,15 +41,24 @@ public class JobTests
     public void LevelChangeSkipsOnEachColumnAndStartsTheNextLevelsAudio()
     {
         GameScene s = Play.Load("GameMode=1", "FirstLaunch=1");
+        s.playModeTimes.levelAudios[1] = AudioClip.Create("Level1", 31 * 8000, 1, 8000, false, false);
         Assert.True(Play.Run(30, true, () => s.playModeTimes.IsInvoking("ChangeAudio")));
         Assert.InRange(Time.timeSinceLevelLoad, 26, 28);
         Assert.Equal(1, Gaps(s.engine));
         Assert.Equal(1, Gaps(s.engine2));
         Assert.Null(s.playModeTimes.levelUp.lastOneShot);
 
-        Assert.True(Play.Run(5, true, () => s.engine.audio.clip.name == "Level1"));
-        Assert.True(s.engine.audio.isPlaying);
+        Assert.True(Play.Run(5, true, () => s.playModeTimes.levelUp.lastOneShot != null));
         Assert.Same(s.playModeTimes.levelUp.clip, s.playModeTimes.levelUp.lastOneShot);
+        s.playModeTimes.levelUp.lastOneShot = null;
+        Assert.True(Play.Run(5, true, () => s.engine.audio.clip.name == "Level1"));
+        Assert.Null(s.playModeTimes.levelUp.lastOneShot);
+        Assert.True(s.engine.audio.isPlaying);
+
+        // A track of another length plays to its own end.
+        float level1 = Time.timeSinceLevelLoad;
+        Assert.True(Play.Run(35, true, () => s.engine.audio.clip.name == "Level2"));
+        Assert.Equal(31, Time.timeSinceLevelLoad - level1, 0);
         Assert.False(Play.Over);
     }
 
@@ -74,13 +83,15 @@ public class JobTests
         Assert.InRange(Camera.main.transform.eulerAngles.z, 179, 180);
         Assert.False(Play.Over);
         Assert.Equal(90, Play.Turn(() => Engine.PressKey(KeyCode.A)), 0);
+        Assert.DoesNotContain("NullReferenceException", Play.Log);
     }
 
     [Fact]
     public void SongBeatsBecomePlatformTimesAndAFileThatIsMissingGivesNone()
     {
         float[] clicks = Enumerable.Range(1, 14).Select(k => k * 0.5f + 0.01f).ToArray();
-        GameScene s = Play.Load("GameMode=2", "FirstLaunch=1", "PathAudio=" + Play.Clicks(8, clicks));
+        string song = Play.Clicks(8, clicks);
+        GameScene s = Play.Load("GameMode=2", "FirstLaunch=1", "PathAudio=" + song);
         Play.Run(7.5f, true);
         float start = Time.timeSinceLevelLoad - s.rhythm.source.time, shift = s.engine.audioDelay + s.engine.analyzerOffset;
         List<float> times = s.engine.branchTimesForPostProc;
@@ -97,6 +108,12 @@ public class JobTests
         Assert.Matches("audio imoprted: .*song.wav", Play.Log);
         Assert.Empty(s.engine.branchTimes);
         Assert.Equal(0, s.engine.score);
+
+        // An analyser with no engine still plays the song.
+        s = Play.Load("GameMode=2", "FirstLaunch=1", "PathAudio=" + song);
+        s.rhythm.engine = null;
+        Play.Run(1);
+        Assert.True(s.rhythm.source.isPlaying);
     }
 
     [Fact]
@@ -453,6 +470,13 @@ public class JobTests
             Play.Run(10);
         }
         Assert.Null(s.playlist.clips[0]);
+
+        // With two clips the last one repeats.
+        s = Play.Load("FirstLaunch=1");
+        s.playlist.clips = new[] { s.playlist.clips[0], s.playlist.clips[1] };
+        Play.Run(25);
+        Assert.Equal("Track1", s.playlist.audio.clip.name);
+        Assert.True(s.playlist.audio.isPlaying);
     }
 
     [Fact]
