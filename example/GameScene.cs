@@ -264,7 +264,7 @@ public class GameScene
         return go.AddComponent<Button>();
     }
 
-    static AudioClip Blank(string name, float seconds)
+    public static AudioClip Blank(string name, float seconds)
     {
         return AudioClip.Create(name, (int)(seconds * 8000), 1, 8000, false, false);
     }

@@ -41,7 +41,7 @@ public class JobTests
     public void LevelChangeSkipsOnEachColumnAndStartsTheNextLevelsAudio()
     {
         GameScene s = Play.Load("GameMode=1", "FirstLaunch=1");
-        s.playModeTimes.levelAudios[1] = AudioClip.Create("Level1", 31 * 8000, 1, 8000, false, false);
+        s.playModeTimes.levelAudios[1] = GameScene.Blank("Level1", 31);
         Assert.True(Play.Run(30, true, () => s.playModeTimes.IsInvoking("ChangeAudio")));
         Assert.InRange(Time.timeSinceLevelLoad, 26, 28);
         Assert.Equal(1, Gaps(s.engine));
