@@ -26,7 +26,7 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 
 	public int numOfBeatTimes;
 
-	private int theEXORCISEDIndexOfTheLastRegisteredBeat;
+	private int indexOfTheLastRegisteredBeat;
 
 	public float previousFrameBeatTime = 0.1f;
 
@@ -95,7 +95,7 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		WWW www = new WWW(PlayerPrefs.GetString("PathAudio"));
 		yield return www;
 		// The loaded clip is used both for analysis and for the engine's playback.
-		this.clipForPlaying = (this.clipForAnalysis = www.GetAudioClip(false, true));
+		this.clipForPlaying = this.clipForAnalysis = www.GetAudioClip(false, true);
 		this.source.clip = this.clipForAnalysis;
 		if (this.engine != null)
 		{
@@ -106,7 +106,6 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		this.endImportTime = Time.realtimeSinceStartup;
 		print("audio imoprted: " + www.error);
 		print("time spent on importing: " + (this.endImportTime - this.startImportTime));
-		yield break;
 	}
 
 	private void FixedUpdate()
@@ -115,31 +114,31 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		this.source.GetSpectrumData(this.samples[1], 0, FFTWindow.Rectangular);
 		for (int i = 0; i < this.samples[0].Length - 1; i++)
 		{
-			Debug.DrawLine(new Vector3(0f, 0f, (float)i), new Vector3(0f, this.samples[0][i] * 5000f, (float)i), Color.magenta);
+			Debug.DrawLine(new Vector3(0f, 0f, i), new Vector3(0f, this.samples[0][i] * 5000f, i), Color.magenta);
 		}
 		for (int i = 0; i < this.samples[1].Length - 1; i++)
 		{
-			Debug.DrawLine(new Vector3(2000f, 0f, (float)i), new Vector3(2000f, this.samples[1][i] * Mathf.Pow((float)i, 0.5f) * 500f, (float)i), Color.red);
+			Debug.DrawLine(new Vector3(2000f, 0f, i), new Vector3(2000f, this.samples[1][i] * Mathf.Pow(i, 0.5f) * 500f, i), Color.red);
 		}
-		float num = 0f;
+		float avgDiff = 0f;
 		for (int i = 0; i < this.samples[1].Length / 2; i++)
 		{
 			if (this.samples[1][i] > 0f)
 			{
 				// Only the lower half of the coarse bins is used. Each is weighted by the square
 				// root of its index so higher bins count more.
-				num += (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)]) * Mathf.Pow((float)i, 0.5f);
+				avgDiff += (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)]) * Mathf.Pow(i, 0.5f);
 			}
-			Debug.DrawLine(new Vector3(4000f, 0f, (float)i), new Vector3(4000f, (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)]) * (float)i * 100f, (float)i), Color.green);
+			Debug.DrawLine(new Vector3(4000f, 0f, i), new Vector3(4000f, (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)]) * i * 100f, i), Color.green);
 		}
-		num /= (float)(this.samples[1].Length / 2);
+		avgDiff /= this.samples[1].Length / 2;
 		this.avgDev = 0f;
 		for (int i = 0; i < this.samples[1].Length / 2; i++)
 		{
 			// Adds the mean absolute deviation from the average difference.
-			this.avgDev += ((this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] <= num) ? (num - (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)])) : (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] - num));
+			this.avgDev += ((this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] <= avgDiff) ? (avgDiff - (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)])) : (this.samples[1][i] - this.samples[0][i * (this.samples[0].Length / this.samples[1].Length)] - avgDiff));
 		}
-		this.avgDev /= (float)(this.samples[1].Length / 2);
+		this.avgDev /= this.samples[1].Length / 2;
 		// Slow running mean with about 100 steps of memory, used as the beat baseline.
 		this.avgavgDev += (this.avgDev - this.avgavgDev) / 100f;
 		// The threshold multiplier sinks over time, faster when the signal is busy, so a quiet
@@ -161,7 +160,7 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 			this.devCoef = 2f;
 			if (this.engine != null)
 			{
-				this.theEXORCISEDIndexOfTheLastRegisteredBeat = this.beats.Count - 1;
+				this.indexOfTheLastRegisteredBeat = this.beats.Count - 1;
 				// Branch times are shifted by the engine's audio delay and analyser offset so
 				// branches line up with playback.
 				this.engine.branchTimes.Add(Time.timeSinceLevelLoad + this.engine.audioDelay + this.engine.analyzerOffset);
@@ -173,14 +172,14 @@ public class DetermineRhythmEqualspacedBranches : MonoBehaviour
 		// Keeps at most numOfBeatTimes beats, shifting the last-beat index down with each removal.
 		if (this.beats.Count > this.numOfBeatTimes)
 		{
-			this.theEXORCISEDIndexOfTheLastRegisteredBeat--;
+			this.indexOfTheLastRegisteredBeat--;
 			this.beats.RemoveAt(0);
 		}
 		this.previousFrameBeatTimer += Time.fixedDeltaTime;
 		for (int i = 0; i < this.beats.Count; i++)
 		{
-			float num2 = (Time.timeSinceLevelLoad - this.beats[i].time) * 1000f;
-			Debug.DrawLine(new Vector3(0f, 0f, num2), new Vector3(4000f, 0f, num2), Color.blue);
+			float z = (Time.timeSinceLevelLoad - this.beats[i].time) * 1000f;
+			Debug.DrawLine(new Vector3(0f, 0f, z), new Vector3(4000f, 0f, z), Color.blue);
 		}
 	}
 }
