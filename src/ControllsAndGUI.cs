@@ -12,7 +12,7 @@ using UnityEngine.UI;
 [RequireComponent(typeof(NewEngineEvenspacedBranches))]
 public class ControllsAndGUI : MonoBehaviour
 {
-	private ControllsAndGUI.TreeRotation nextRotation;
+	private TreeRotation nextRotation;
 
 	private Rect leftRect;
 
@@ -151,15 +151,15 @@ public class ControllsAndGUI : MonoBehaviour
 		this.ball = this.gameEngine.ball;
 		// Tap zones cover the bottom seven eighths of the screen, leaving the top strip for the
 		// header and pause button. At 1080x1920 each half is 540 wide and 1680 tall.
-		this.leftRect = new Rect(0f, 0f, (float)(Screen.width / 2), (float)(Screen.height * 7 / 8));
-		this.rightRect = new Rect((float)(Screen.width / 2), 0f, (float)(Screen.width / 2), (float)(Screen.height * 7 / 8));
+		this.leftRect = new Rect(0f, 0f, Screen.width / 2, Screen.height * 7 / 8);
+		this.rightRect = new Rect(Screen.width / 2, 0f, Screen.width / 2, Screen.height * 7 / 8);
 		this.fadeOut.color = new Color(0f, 0f, 0f, 1f);
 		this.fadeOut.color = new Color(0f, 0f, 0f, 0f);
 		this.starting = true;
 		// The opening fade in Update runs until EndStart clears the starting flag after
 		// fadeOutTime.
 		base.Invoke("EndStart", this.fadeOutTime);
-		this.nextRotation = ControllsAndGUI.TreeRotation.NONE;
+		this.nextRotation = TreeRotation.NONE;
 		this.activeGameHeaderPos = this.headerSpriteRect.anchoredPosition;
 		// Active positions are fixed y offsets. The hidden positions are whatever the rects start
 		// at in the scene.
@@ -178,11 +178,9 @@ public class ControllsAndGUI : MonoBehaviour
 		this.gameOverCanvas.GetComponent<Canvas>().sortingOrder = 60;
 		if (PlayerPrefs.GetInt("AdsRemoved", 0) == 1)
 		{
-			Transform[] array = this.buttonsToHideWhenAdsRemoved;
-			for (int i = 0; i < array.Length; i++)
+			foreach (Transform button in this.buttonsToHideWhenAdsRemoved)
 			{
-				Transform transform = array[i];
-				transform.gameObject.SetActive(false);
+				button.gameObject.SetActive(false);
 			}
 		}
 		this.tutorialLeftTap.gameObject.SetActive(false);
@@ -236,9 +234,9 @@ public class ControllsAndGUI : MonoBehaviour
 		else if (this.restarting)
 		{
 			this.gameOverCanvas.GetComponent<Canvas>().sortingOrder = 45;
-			Color color2 = this.fadeOut.color;
-			color2.a = this.fadeOutTimer / this.fadeOutTime;
-			this.fadeOut.color = color2;
+			Color color = this.fadeOut.color;
+			color.a = this.fadeOutTimer / this.fadeOutTime;
+			this.fadeOut.color = color;
 			this.totalFadeOut.color = Color.Lerp(this.totalFadeOut.color, Color.black, 0.1f);
 			this.fadeOutTimer += Time.deltaTime;
 			// Slides the game over sprite from active back to hidden in step with the fade,
@@ -247,18 +245,18 @@ public class ControllsAndGUI : MonoBehaviour
 		}
 		else if (this.gameState == 4 || this.gameState == 2)
 		{
-			Color color3 = this.fadeOut.color;
+			Color color = this.fadeOut.color;
 			// Uses unscaled time because pause sets timeScale to 0. The dim stops at 0.8 alpha.
-			color3.a = Mathf.Min(this.fadeOutTimer / this.fadeOutTime, 0.8f);
-			this.fadeOut.color = color3;
+			color.a = Mathf.Min(this.fadeOutTimer / this.fadeOutTime, 0.8f);
+			this.fadeOut.color = color;
 			this.fadeOutTimer += Time.unscaledDeltaTime;
 		}
 		else if (this.fadeOutTimer > -0.01f)
 		{
-			Color color4 = this.fadeOut.color;
+			Color color = this.fadeOut.color;
 			// Only ever lowers alpha, so a fade that is already lighter is not darkened again.
-			color4.a = Mathf.Min((this.fadeOutTime - this.fadeOutTimer) / this.fadeOutTime, color4.a);
-			this.fadeOut.color = color4;
+			color.a = Mathf.Min((this.fadeOutTime - this.fadeOutTimer) / this.fadeOutTime, color.a);
+			this.fadeOut.color = color;
 			this.fadeOutTimer += Time.deltaTime;
 			if (this.fadeOutTimer > this.fadeOutTime)
 			{
@@ -339,10 +337,8 @@ public class ControllsAndGUI : MonoBehaviour
 		this.ballEdge.color = this.moodBallColorOpaque;
 		this.textMaterial.color = this.moodBallColorOpaque;
 		this.banerMaterial.color = this.moodColor;
-		Light[] array = this.lights;
-		for (int i = 0; i < array.Length; i++)
+		foreach (Light light in this.lights)
 		{
-			Light light = array[i];
 			// Subtracting grey dims each channel by 0.5, clamped at 0 when the colour is applied.
 			light.color = this.moodColor - Color.gray;
 		}
@@ -400,7 +396,7 @@ public class ControllsAndGUI : MonoBehaviour
 						{
 							bestScore = savedUserScore;
 						}
-						Social.ReportScore((long)bestScore, "YOUR_LEADERBOARD_ID", delegate(bool res)
+						Social.ReportScore(bestScore, "YOUR_LEADERBOARD_ID", delegate(bool res)
 						{
 							Debug.Log(res);
 						});
@@ -437,11 +433,9 @@ public class ControllsAndGUI : MonoBehaviour
 	{
 		if (PlayerPrefs.GetInt("AdsRemoved", 0) == 1)
 		{
-			Transform[] array = this.buttonsToHideWhenAdsRemoved;
-			for (int i = 0; i < array.Length; i++)
+			foreach (Transform button in this.buttonsToHideWhenAdsRemoved)
 			{
-				Transform transform = array[i];
-				transform.gameObject.SetActive(false);
+				button.gameObject.SetActive(false);
 			}
 		}
 	}
@@ -572,7 +566,6 @@ public class ControllsAndGUI : MonoBehaviour
 		this.asyncLevelLoad = Application.LoadLevelAsync(0);
 		this.asyncLevelLoad.allowSceneActivation = false;
 		yield return this.asyncLevelLoad;
-		yield break;
 	}
 
 	public void ClickAgain()
@@ -681,19 +674,18 @@ public class ControllsAndGUI : MonoBehaviour
 			{
 				return;
 			}
-			Vector2 vector = default(Vector2);
-			vector = Input.GetTouch(0).position;
+			Vector2 touchPosition = Input.GetTouch(0).position;
 			// Only the first touch is read, and only on the frame it begins, so holding does not
 			// repeat.
 			if (Input.GetTouch(0).phase != TouchPhase.Began)
 			{
 				return;
 			}
-			if (this.leftRect.Contains(vector))
+			if (this.leftRect.Contains(touchPosition))
 			{
 				this.RotateTree(true);
 			}
-			if (this.rightRect.Contains(vector))
+			if (this.rightRect.Contains(touchPosition))
 			{
 				this.RotateTree(false);
 			}
