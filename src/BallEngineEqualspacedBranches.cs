@@ -47,7 +47,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
 
     void Start()
     {
-        PlayerPrefs.SetInt("GameState", 0);
+        PlayerPrefs.SetInt("GameState", (int)GameState.Starting);
         previousFramePos = transform.position.y;
         jumpDownPos = transform.position;
         ballJumpDownSpotColor = ballJumpDownSpot.renderer.material.GetColor("_TintColor");
@@ -98,15 +98,15 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
 
     void FixedUpdate()
     {
-        // "GameState" is shared through PlayerPrefs: 0 waiting, 1 jumping, 2 lost, 3 finished.
-        if (PlayerPrefs.GetInt("GameState") == 0)
+        // "GameState" is shared through PlayerPrefs: Starting while waiting, Playing while jumping.
+        if (PlayerPrefs.GetInt("GameState") == (int)GameState.Starting)
         {
             // Waits for more than one branch time, then the first jump targets branchTimes[0];
             // until then the ball eases toward one unit above the first branch.
             if (engine.branchTimes.Count > 1)
             {
                 StartNewJump(engine.branchTimes[0]);
-                PlayerPrefs.SetInt("GameState", 1);
+                PlayerPrefs.SetInt("GameState", (int)GameState.Playing);
             }
             else
             {
@@ -116,7 +116,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
             }
         }
 
-        else if (PlayerPrefs.GetInt("GameState") == 3) // Finish State					
+        else if (PlayerPrefs.GetInt("GameState") == (int)GameState.Finished) // Finish State					
         {
             //resting properly on platform
             Vector3 temp = transform.position;
@@ -231,7 +231,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
 
     void ResetGameState()
     {
-        PlayerPrefs.SetInt("GameState", 1);
+        PlayerPrefs.SetInt("GameState", (int)GameState.Playing);
     }
 
     void OnTriggerEnter(Collider col)
@@ -247,9 +247,9 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
         }
         else if (col.tag == "looserBox")
         {
-            PlayerPrefs.SetInt("GameState", 2);
+            PlayerPrefs.SetInt("GameState", (int)GameState.Lost);
             engine.gameState = GameState.Lost;
-            engine.controls.gameState = 2;
+            engine.controls.gameState = (int)GameState.Lost;
         }
 
 

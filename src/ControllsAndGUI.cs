@@ -168,7 +168,7 @@ public class ControllsAndGUI : MonoBehaviour
 		this.hiddenGameOverPos = this.gameOverSpriteRect.anchoredPosition;
 		this.activeGameOverPos = this.hiddenGameOverPos;
 		this.activeGameOverPos.y = 110f;
-		this.gameState = 0;
+		this.gameState = (int)GameState.Starting;
 		PlayerPrefs.SetInt("GameState", this.gameState);
 		this.highScore = PlayerPrefs.GetInt("HighScore", 0);
 		this.pauseCanvas.SetActive(false);
@@ -202,7 +202,7 @@ public class ControllsAndGUI : MonoBehaviour
 
 	private void Update()
 	{
-		if (this.gameState == 1 || this.gameState == 3)
+		if (this.gameState == (int)GameState.Playing || this.gameState == (int)GameState.Finished)
 		{
 			// During the tutorial, rotation comes only from the tap prompt buttons.
 			if (!this.playingTutorial)
@@ -213,7 +213,7 @@ public class ControllsAndGUI : MonoBehaviour
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			// Back pauses during play. From pause or game over it leaves for the menu.
-			if (this.gameState != 4 && this.gameState != 2)
+			if (this.gameState != (int)GameState.Paused && this.gameState != (int)GameState.Lost)
 			{
 				this.ClickPause();
 			}
@@ -243,7 +243,7 @@ public class ControllsAndGUI : MonoBehaviour
 			// reaching hidden as the timer reaches fadeOutTime.
 			this.gameOverSpriteRect.anchoredPosition = this.activeGameOverPos + (this.hiddenGameOverPos - this.activeGameOverPos) * (this.fadeOutTimer / this.fadeOutTime);
 		}
-		else if (this.gameState == 4 || this.gameState == 2)
+		else if (this.gameState == (int)GameState.Paused || this.gameState == (int)GameState.Lost)
 		{
 			Color color = this.fadeOut.color;
 			// Uses unscaled time because pause sets timeScale to 0. The dim stops at 0.8 alpha.
@@ -279,7 +279,7 @@ public class ControllsAndGUI : MonoBehaviour
 				base.audio.Pause();
 				Time.timeScale = 0f;
 				this.tutorialTapCount++;
-				this.gameState = 5;
+				this.gameState = (int)GameState.TutorialPaused;
 				this.gameEngine.gameState = GameState.TutorialPaused;
 				PlayerPrefs.SetInt("GameState", this.gameState);
 				// The branch angle decides which side the prompt asks the player to tap.
@@ -298,7 +298,7 @@ public class ControllsAndGUI : MonoBehaviour
 				base.audio.Pause();
 				Time.timeScale = 0f;
 				this.tutorialTapCount++;
-				this.gameState = 5;
+				this.gameState = (int)GameState.TutorialPaused;
 				this.gameEngine.gameState = GameState.TutorialPaused;
 				PlayerPrefs.SetInt("GameState", this.gameState);
 				if (this.gameEngine.branches[0].eulerAngles.y > 260f)
@@ -359,11 +359,11 @@ public class ControllsAndGUI : MonoBehaviour
 			GUI.color = color;
 			GUI.enabled = false;
 		}
-		if (this.gameState == 0 || this.gameState == 1 || this.gameState == 3)
+		if (this.gameState == (int)GameState.Starting || this.gameState == (int)GameState.Playing || this.gameState == (int)GameState.Finished)
 		{
 			this.headerSpriteRect.anchoredPosition = Vector2.Lerp(this.headerSpriteRect.anchoredPosition, this.activeGameHeaderPos, this.headerSwapSpeed);
 		}
-		else if (this.gameState == 2)
+		else if (this.gameState == (int)GameState.Lost)
 		{
 			// adBound makes the ad calls run once per game over. TogglePause also sets it, so
 			// after any pause no game over ad is loaded.
@@ -419,7 +419,7 @@ public class ControllsAndGUI : MonoBehaviour
 				this.gameOverCanvas.SetActive(true);
 			}
 		}
-		else if (this.gameState == 4)
+		else if (this.gameState == (int)GameState.Paused)
 		{
 			this.headerSpriteRect.anchoredPosition = Vector2.Lerp(this.headerSpriteRect.anchoredPosition, this.hiddenGameHeaderPos, this.headerSwapSpeed / 2f);
 		}
@@ -447,7 +447,7 @@ public class ControllsAndGUI : MonoBehaviour
 		Time.timeScale = 1f;
 		this.RotateTree(false);
 		this.tutorialRightTap.gameObject.SetActive(false);
-		this.gameState = 1;
+		this.gameState = (int)GameState.Playing;
 		this.gameEngine.gameState = GameState.Playing;
 		PlayerPrefs.SetInt("GameState", this.gameState);
 	}
@@ -459,7 +459,7 @@ public class ControllsAndGUI : MonoBehaviour
 		Time.timeScale = 1f;
 		this.RotateTree(true);
 		this.tutorialLeftTap.gameObject.SetActive(false);
-		this.gameState = 1;
+		this.gameState = (int)GameState.Playing;
 		this.gameEngine.gameState = GameState.Playing;
 		PlayerPrefs.SetInt("GameState", this.gameState);
 	}
@@ -467,7 +467,7 @@ public class ControllsAndGUI : MonoBehaviour
 	public void ClickPause()
 	{
 		// Pause is ignored while a tutorial prompt is waiting for its tap.
-		if (this.gameState != 5)
+		if (this.gameState != (int)GameState.TutorialPaused)
 		{
 			this.PlayBeep();
 			this.TogglePause();
@@ -476,11 +476,11 @@ public class ControllsAndGUI : MonoBehaviour
 
 	public void AppEnterBackGround(string arg)
 	{
-		// Only active play is paused on backgrounding. The inner check for 4 can never fail after
-		// this test.
-		if (this.gameState == 1 || this.gameState == 0 || this.gameState == 3)
+		// Only active play is paused on backgrounding. The inner check for Paused can never fail
+		// after this test.
+		if (this.gameState == (int)GameState.Playing || this.gameState == (int)GameState.Starting || this.gameState == (int)GameState.Finished)
 		{
-			if (this.gameState != 4)
+			if (this.gameState != (int)GameState.Paused)
 			{
 				this.headerSpriteRect.anchoredPosition = this.hiddenGameHeaderPos;
 				this.TogglePause();
@@ -537,11 +537,11 @@ public class ControllsAndGUI : MonoBehaviour
 		this.restarting = true;
 		this.fadeOutTimer = 0f;
 		PlayerPrefs.SetInt("Score", this.gameEngine.score);
-		// Leaving from pause first goes to 6 so TogglePause takes its menu branch, keeping audio
-		// silent instead of resuming play.
-		if (this.gameState == 4)
+		// Leaving from pause first goes to InMainMenu so TogglePause takes its menu branch, keeping
+		// audio silent instead of resuming play.
+		if (this.gameState == (int)GameState.Paused)
 		{
-			this.gameState = 6;
+			this.gameState = (int)GameState.InMainMenu;
 			this.gameEngine.gameState = GameState.InMainMenu;
 			this.TogglePause();
 		}
@@ -555,7 +555,7 @@ public class ControllsAndGUI : MonoBehaviour
 	private void _LoadMainMenu()
 	{
 		this.gameEngine.branchTimes.Clear();
-		PlayerPrefs.SetInt("GameState", 6);
+		PlayerPrefs.SetInt("GameState", (int)GameState.InMainMenu);
 		// The menu scene has been loading in the background with activation held. This switches to
 		// it.
 		this.asyncLevelLoad.allowSceneActivation = true;
@@ -595,7 +595,7 @@ public class ControllsAndGUI : MonoBehaviour
 
 	public void TogglePause()
 	{
-		if (this.gameState == 4)
+		if (this.gameState == (int)GameState.Paused)
 		{
 			Time.timeScale = 1f;
 			// Audio stays stopped when resuming into Starting, since the song had not begun.
@@ -613,7 +613,7 @@ public class ControllsAndGUI : MonoBehaviour
 			// Hiding is delayed 0.2 s, which lets the resume button animation play.
 			base.Invoke("_HidePauseCanvas", 0.2f);
 		}
-		else if (this.gameState == 6)
+		else if (this.gameState == (int)GameState.InMainMenu)
 		{
 			Time.timeScale = 1f;
 			this.gameEngine.audio.Pause();
@@ -631,8 +631,8 @@ public class ControllsAndGUI : MonoBehaviour
 			// Reads the pre-pause state from the pref rather than the field, so the value written
 			// last by any path wins.
 			this.prePauseState = (GameState)PlayerPrefs.GetInt("GameState");
-			this.gameState = 4;
-			PlayerPrefs.SetInt("GameState", 4);
+			this.gameState = (int)GameState.Paused;
+			PlayerPrefs.SetInt("GameState", (int)GameState.Paused);
 			// The pause dim builds from zero using unscaled time.
 			this.fadeOutTimer = -0.01f;
 			this.pauseButton.gameObject.SetActive(false);
