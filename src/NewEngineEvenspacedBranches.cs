@@ -56,7 +56,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
     /// Set while inside the colour-change window after the last level, so currentLevel advances
     /// exactly once when the window is left.
     /// </summary>
-    bool dontTouchThisCheck;
+    bool inColorChangeWindow;
     [HideInInspector]
     public int currentLevel;
 
@@ -76,14 +76,14 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
 
     public List<Transform> stuffToDisableOnOldPlatforms;
 
-    public UnityEngine.UI.Image[] backgrounds;
+    public Image[] backgrounds;
 
     /// <summary>
     ///  Rotation index of the branches being spawned. It changes now and then
     ///  so the path turns, while keeping it readable/predictable for the player.
     /// </summary>
-    private int random = 1;
-    private int oldRandom;
+    private int rotIndex = 1;
+    private int oldRotIndex;
     public float chanceOfBranchRotation = 0.7f;
     private float changeRotRand;
     public float beatErrorAllowance = 0.05f;
@@ -98,9 +98,9 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
     void Start()
     {
         // 0 means it was never played before, do the tutorial.
-        playingTutorial = PlayerPrefs.GetInt("FirstLaunch", (int)0) == 0;
+        playingTutorial = PlayerPrefs.GetInt("FirstLaunch", 0) == 0;
 
-        oldRandom = random;
+        oldRotIndex = rotIndex;
         branches = new List<Transform>();
 
         branchTimesForPostProc = new List<float>();
@@ -116,8 +116,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
         changeRotRand = chanceOfBranchRotation;
 
 
-        float delay = 0;
-        delay = 0.2f;
+        float delay = 0.2f;
         if (!thisIsEngine2)
         {
             // Starts audio early by the analyzer offset plus a fixed 0.2 s lead; the second engine
@@ -137,7 +136,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
 
         // Only used as the reference time before the first jump, in ClimbTree's first-branch
         // interpolation.
-        lastTimeTheSpeedChanged = (float)audioDelay * 10;
+        lastTimeTheSpeedChanged = audioDelay * 10;
 
 
         texOffset1 = new Vector2(0, 0);
@@ -230,14 +229,14 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                     // shown.
                     backgrounds[currentLevel % backgrounds.Length].color = Color.Lerp(backgrounds[(currentLevel - 1) % backgrounds.Length].color, new Color(1, 1, 1, 0), moodSmoother);
 
-                    dontTouchThisCheck = true;
+                    inColorChangeWindow = true;
                 }
-                else if (dontTouchThisCheck)
+                else if (inColorChangeWindow)
                 {
                     backgrounds[(currentLevel) % backgrounds.Length].gameObject.SetActive(false);
 
                     currentLevel++;
-                    dontTouchThisCheck = false;
+                    inColorChangeWindow = false;
                 }
 
             }
@@ -369,7 +368,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
             // it is saved as lastRemovedBranch.
             RemoveBranch();
 
-            OccsionallyRotateThe3rdBranch();
+            OccasionallyRotateThe3rdBranch();
         }
     }
 
@@ -380,15 +379,15 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
     /// progresses: never before 64 branches, only on straight stretches before 82, and with extra
     /// random skips before 112 and 144.
     /// </summary>
-    private void OccsionallyRotateThe3rdBranch()
+    private void OccasionallyRotateThe3rdBranch()
     {
         // Needs branches[0..2] to exist, so numOfBranches must be at least 3.
         if (UnityEngine.Random.value < 0.8f && numOfBranchesPassed > 4)
         {
             int thisBranchRotInd = lastRemovedBranch.GetComponent<BranchScript>().rotIndex;
             int nextBranchRotInd = branches[0].GetComponent<BranchScript>().rotIndex;
-            int thisBranchTo3rdBranchDifference = branches[1].GetComponent<BranchScript>().rotIndex;
-            int nextBranchTo3rdBranchDifference = branches[2].GetComponent<BranchScript>().rotIndex;
+            int thirdBranchRotInd = branches[1].GetComponent<BranchScript>().rotIndex;
+            int fourthBranchRotInd = branches[2].GetComponent<BranchScript>().rotIndex;
 
             if (numOfBranchesPassed < 64)
             {
@@ -414,22 +413,22 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
 
             // Rotation indexes run 1 to 4 and wrap, e.g. 1 - 1 = 0 becomes 4 and 4 + 1 = 5 becomes
             // 1.
-            int right = thisBranchTo3rdBranchDifference - 1;
+            int right = thirdBranchRotInd - 1;
             right = right == 5 ? 1 : right;
             right = right == 0 ? 4 : right;
 
-            int left = thisBranchTo3rdBranchDifference + 1;
+            int left = thirdBranchRotInd + 1;
             left = left == 5 ? 1 : left;
             left = left == 0 ? 4 : left;
 
             // A difference of 2 means facing the opposite way; a rotation that would face either
             // neighbour opposite is not offered.
-            if (Mathf.Abs(right - nextBranchRotInd) != 2 && Mathf.Abs(right - nextBranchTo3rdBranchDifference) != 2)
+            if (Mathf.Abs(right - nextBranchRotInd) != 2 && Mathf.Abs(right - fourthBranchRotInd) != 2)
             {
                 availableRotations.Add(true);
             }
 
-            if (Mathf.Abs(left - nextBranchRotInd) != 2 && Mathf.Abs(left - nextBranchTo3rdBranchDifference) != 2)
+            if (Mathf.Abs(left - nextBranchRotInd) != 2 && Mathf.Abs(left - fourthBranchRotInd) != 2)
             {
                 availableRotations.Add(false);
             }
@@ -460,7 +459,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
             {
                 // Before the first jump t runs on the time since the audio delay, scaled by the
                 // gap to lastTimeTheSpeedChanged set in Start.
-                t = (Time.timeSinceLevelLoad - (float)audioDelay) / ((float)audioDelay - lastTimeTheSpeedChanged);
+                t = (Time.timeSinceLevelLoad - audioDelay) / (audioDelay - lastTimeTheSpeedChanged);
                 pos.y = targetBranchParentHeight + t * branchHeightOffset;
 
             }
@@ -514,9 +513,8 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
     {
         while (branches.Count < numOfBranches)
         {
-            GameObject go;
-            float postPostion = branches.Count != 0 ? branchHeightOffset + branches[branches.Count - 1].position.y : 0;
-            go = Instantiate(branch, new Vector3(branchParent.position.x, postPostion, 0), Quaternion.identity) as GameObject;
+            float newBranchHeight = branches.Count != 0 ? branchHeightOffset + branches[branches.Count - 1].position.y : 0;
+            GameObject go = Instantiate(branch, new Vector3(branchParent.position.x, newBranchHeight, 0), Quaternion.identity) as GameObject;
 
             BoxCollider branchCollider = go.transform.GetChild(0).GetComponent<BoxCollider>();
             Vector3 colliderVector = branchCollider.size;
@@ -535,8 +533,8 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                 // fifth.
                 if (playingTutorial && branches.Count == 2)
                 {
-                    oldRandom = random;
-                    random = UnityEngine.Random.value < 0.5f ? 2 : 4;
+                    oldRotIndex = rotIndex;
+                    rotIndex = UnityEngine.Random.value < 0.5f ? 2 : 4;
                 }
                 else if (playingTutorial && branches.Count == 3)
                 {
@@ -544,8 +542,8 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                 }
                 else if (playingTutorial && branches.Count == 4)
                 {
-                    oldRandom = random;
-                    random = 1;
+                    oldRotIndex = rotIndex;
+                    rotIndex = 1;
                 }
                 else
                 {
@@ -556,12 +554,12 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
                     changeRotRand += rotRandAdd;
                     if (changeRotRand > 1)
                     {
-                        oldRandom = random;
+                        oldRotIndex = rotIndex;
                         UnityEngine.Random.seed = DateTime.Now.Millisecond;
                         do
                         {
-                            random = UnityEngine.Random.Range(1, 5);
-                        } while (random - oldRandom == 2 || oldRandom - random == 2 || oldRandom == random);
+                            rotIndex = UnityEngine.Random.Range(1, 5);
+                        } while (rotIndex - oldRotIndex == 2 || oldRotIndex - rotIndex == 2 || oldRotIndex == rotIndex);
                         changeRotRand = chanceOfBranchRotation;
                     }
                 }
@@ -569,7 +567,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
 
             // Rotation index 1 to 4 maps to 0, 90, 180 or 270 degrees relative to the column's
             // current angle.
-            switch (random)
+            switch (rotIndex)
             {
                 case 1:
                     go.transform.eulerAngles = new Vector3(0, 0 + branchParent.eulerAngles.y, 0);
@@ -586,7 +584,7 @@ public class NewEngineEvenspacedBranches : MonoBehaviour
             }
 
             go.GetComponent<BranchScript>().branchId = numOfBranchesPassed + branches.Count;
-            go.GetComponent<BranchScript>().rotIndex = random;
+            go.GetComponent<BranchScript>().rotIndex = rotIndex;
             go.transform.parent = branchParent;
             branches.Add(go.transform);
 
