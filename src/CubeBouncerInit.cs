@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class CubeBouncerInit : MonoBehaviour
@@ -40,13 +39,13 @@ public class CubeBouncerInit : MonoBehaviour
 	{
 		if (this.counter < this.maxCount)
 		{
-			Transform transform = ((GameObject)UnityEngine.Object.Instantiate(this.cube, this.cubeParent.position + Vector3.up * this.spawnHeight + Vector3.right * UnityEngine.Random.Range(-2f, 2f), Quaternion.identity)).transform;
-			Vector3 localScale = transform.localScale;
+			Transform cubeTransform = ((GameObject)Object.Instantiate(this.cube, this.cubeParent.position + Vector3.up * this.spawnHeight + Vector3.right * Random.Range(-2f, 2f), Quaternion.identity)).transform;
+			Vector3 localScale = cubeTransform.localScale;
 			// X and Y share one random scale factor between 1x and 2x, keeping the face square. Z
 			// is left as it is.
-			localScale.x = (localScale.y = localScale.x * UnityEngine.Random.Range(1f, 2f));
-			transform.localScale = localScale;
-			transform.parent = this.cubeParent;
+			localScale.x = localScale.y = localScale.x * Random.Range(1f, 2f);
+			cubeTransform.localScale = localScale;
+			cubeTransform.parent = this.cubeParent;
 			this.counter++;
 		}
 	}
