@@ -146,7 +146,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
         {
             // branchJumped is dereferenced here; touchedBranch is only set in OnTriggerEnter,
             // which also assigns it.
-            float targetHeight = landingHeight + (branchJumped.parent.position.y);
+            float targetHeight = landingHeight + branchJumped.parent.position.y;
             if (transform.position.y < targetHeight)
             {
                 Vector3 temp = transform.position;
@@ -217,7 +217,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
 
     public void LevelUp()
     {
-        if (!(ballFlare.animation.isPlaying))
+        if (!ballFlare.animation.isPlaying)
         {
             ballFlare.animation.Play();
         }
