@@ -116,7 +116,7 @@ public class BallEngineEqualspacedBranches : MonoBehaviour
             }
         }
 
-        else if (PlayerPrefs.GetInt("GameState") == (int)GameState.Finished) // Finish State					
+        else if (PlayerPrefs.GetInt("GameState") == (int)GameState.Finished)
         {
             //resting properly on platform
             Vector3 temp = transform.position;
