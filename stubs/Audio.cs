@@ -83,7 +83,9 @@ namespace UnityEngine
     {
         AudioClip current;
         bool paused;
-        public float time;
+        // The play position, kept in double so that it follows the engine's clock without drift.
+        double position;
+        public float time { get { return (float)position; } }
         public float pitch = 1;
         public float volume = 1;
         public bool playOnAwake;
@@ -102,7 +104,7 @@ namespace UnityEngine
                     return;
                 current = value;
                 isPlaying = paused = false;
-                time = 0;
+                position = 0;
             }
         }
 
@@ -110,7 +112,7 @@ namespace UnityEngine
         public void Play()
         {
             if (!paused)
-                time = 0;
+                position = 0;
             paused = false;
             isPlaying = current != null && current.length > 0;
         }
@@ -123,15 +125,15 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip) { lastOneShot = clip; }
 
-        internal void Advance(float deltaTime)
+        internal void Advance(double deltaTime)
         {
             if (!isPlaying)
                 return;
-            time += deltaTime * pitch;
-            if (time >= current.length)
+            position += deltaTime * pitch;
+            if (position >= current.length)
             {
                 isPlaying = false;
-                time = 0;
+                position = 0;
             }
         }
 

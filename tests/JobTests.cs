@@ -463,7 +463,7 @@ public class JobTests
     public void PlaylistPlaysBackToBackFreesTheFirstAndAlternatesTheLastTwo()
     {
         GameScene s = Play.Load("FirstLaunch=1");
-        foreach (string track in new[] { "Track0", "Track1", "Track2", "Track1", "Track2" })
+        foreach (string track in new[] { "Track0", "Track1", "Track2", "Track1", "Track2", "Track1", "Track2", "Track1", "Track2", "Track1" })
         {
             Assert.Equal(track, s.playlist.audio.clip.name);
             Assert.True(s.playlist.audio.isPlaying);
